@@ -32,7 +32,7 @@ namespace Sign_Items
             {
                 // Patches are applied only when the mod is enabled at startup; changing the
                 // setting later has no effect until the game restarts.
-                Harmony.CreateAndPatchAll(Assembly.GetExecutingAssembly());
+                new Harmony("Sign_Config").PatchAll(Assembly.GetExecutingAssembly());
             }
         }
 
