@@ -137,6 +137,10 @@ namespace Sign_Items
                                 {
                                     itemsStacksarr[0, 0] = Localization.instance.Localize(item.m_shared.m_name);
                                     itemsStacksarr[0, 1] = item.m_stack.ToString();
+                                    // New names stop once 14 distinct names exist, which is the most
+                                    // the two-column layout below can show (7 rows of 2); stacks of
+                                    // names already listed are still added.
+                                    if (ItemList.Count == 14 && !ItemList.Contains(itemsStacksarr[0, 0])) { continue; }
                                     if (!ItemList.Contains(itemsStacksarr[0, 0]))
                                     {
                                         ItemList.Add(itemsStacksarr[0, 0]);
@@ -148,9 +152,6 @@ namespace Sign_Items
                                         // stacks of 20 and 30 of the same item show as 50.
                                         StackList[ItemList.IndexOf(itemsStacksarr[0, 0])] = StackList[ItemList.IndexOf(itemsStacksarr[0, 0])] + System.Convert.ToInt32(itemsStacksarr[0, 1]);
                                     }
-                                    // Collection stops once 14 distinct names exist, which is the
-                                    // most the two-column layout below can show (7 rows of 2).
-                                    if (ItemList.Count == 14) { break; }
                                 }
                             }
                             else
@@ -161,6 +162,8 @@ namespace Sign_Items
                                     {
                                         itemsStacksarr[0, 0] = Localization.instance.Localize(item.m_shared.m_name);
                                         itemsStacksarr[0, 1] = item.m_stack.ToString();
+                                        // The same 14-name rule, across every chest in range.
+                                        if (ItemList.Count == 14 && !ItemList.Contains(itemsStacksarr[0, 0])) { continue; }
                                         if (!ItemList.Contains(itemsStacksarr[0, 0]))
                                         {
                                             ItemList.Add(itemsStacksarr[0, 0]);
@@ -170,10 +173,6 @@ namespace Sign_Items
                                         {
                                             StackList[ItemList.IndexOf(itemsStacksarr[0, 0])] = StackList[ItemList.IndexOf(itemsStacksarr[0, 0])] + System.Convert.ToInt32(itemsStacksarr[0, 1]);
                                         }
-                                        // This break only leaves the current chest; the outer loop
-                                        // moves on, and a later chest can still add one more name
-                                        // before the next break.
-                                        if (ItemList.Count == 14) { break; }
                                     }
                                 }
                             }

@@ -73,6 +73,8 @@ public class SignTests
     [InlineData(null, "Items :\nBlueberries_a 1 H 8\nB 2             I 9\nC 3             J 10\nD 4             K 11\n" +
         "E 5             L 12\nF 6             M 13\nG 7             N 14\n\ntext",
         "2:Blueberries_and_more=1,B=2,C=3,D=4,E=5,F=6,G=7,H=8,I=9,J=10,K=11,L=12,M=13,N=14,O=15", "/items")]
+    [InlineData(null, "Items :\nA 101             H 8\n", "2:A=1,B=2,C=3,D=4,E=5,F=6,G=7,H=8,I=9,J=10,K=11,L=12,M=13,N=14,A=100", "/items")]
+    [InlineData(null, "Items :\nA 7             H 8\nB 3 ", "2:A=1,B=2,C=3,D=4,E=5,F=6,G=7,H=8,I=9,J=10,K=11,L=12,M=13,N=14,A=5", "4:A=1,B=1", "/items all")]
     public void ListingRules(string config, string expected, params string[] args)
     {
         Assert.StartsWith(expected, Run(config, args));
