@@ -47,6 +47,8 @@ namespace Sign_Items
                 // "/items" takes the light style here.
                 if ((__instance.GetText().StartsWith("/items") || __instance.GetText().StartsWith("/items day")) && localPlayer != null)
                 {
+                    // Signs destroyed since (unloaded with their area) are dropped first.
+                    SignList.RemoveAll(sign => !sign);
                     if (!SignList.Contains(__instance))
                     {
                         SignList.Add(__instance);
