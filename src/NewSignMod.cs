@@ -313,22 +313,22 @@ namespace Sign_Items
         /// Returns the container nearest to the point, or null when the array is empty; on equal
         /// distances the earlier entry wins.
         /// </summary>
-        private static Container GetClosestChest(Vector3 currentpos, Container[] enemies)
+        private static Container GetClosestChest(Vector3 currentpos, Container[] chests)
         {
-            Container closestEnemy = null;
+            Container closestChest = null;
             float shortestDistance = Mathf.Infinity;
 
-            foreach (var enemy in enemies)
+            foreach (var chest in chests)
             {
-                float distance = Vector3.Distance(enemy.transform.position, currentpos);
+                float distance = Vector3.Distance(chest.transform.position, currentpos);
 
                 if (distance < shortestDistance)
                 {
-                    closestEnemy = enemy;
+                    closestChest = chest;
                     shortestDistance = distance;
                 }
             }
-            return closestEnemy;
+            return closestChest;
         }
     }
 }
