@@ -128,7 +128,6 @@ namespace Sign_Items
                         List<string> ItemList = new List<string>();
                         List<int> StackList = new List<int>();
 
-                        string[,] itemsStacksarr = new string[2, 2];
                         {
                             // The character limit doubles as a mode flag: 1000 means only the
                             // closest chest is listed, 999 (set when the text contains " all")
@@ -137,22 +136,21 @@ namespace Sign_Items
                             {
                                 foreach (var item in AllItems)
                                 {
-                                    itemsStacksarr[0, 0] = Localization.instance.Localize(item.m_shared.m_name);
-                                    itemsStacksarr[0, 1] = item.m_stack.ToString();
+                                    string name = Localization.instance.Localize(item.m_shared.m_name);
                                     // New names stop once 14 distinct names exist, which is the most
                                     // the two-column layout below can show (7 rows of 2); stacks of
                                     // names already listed are still added.
-                                    if (ItemList.Count == 14 && !ItemList.Contains(itemsStacksarr[0, 0])) { continue; }
-                                    if (!ItemList.Contains(itemsStacksarr[0, 0]))
+                                    if (ItemList.Count == 14 && !ItemList.Contains(name)) { continue; }
+                                    if (!ItemList.Contains(name))
                                     {
-                                        ItemList.Add(itemsStacksarr[0, 0]);
-                                        StackList.Add(System.Convert.ToInt32(itemsStacksarr[0, 1]));
+                                        ItemList.Add(name);
+                                        StackList.Add(item.m_stack);
                                     }
                                     else
                                     {
                                         // Repeated names are merged by adding stack sizes, e.g.
                                         // stacks of 20 and 30 of the same item show as 50.
-                                        StackList[ItemList.IndexOf(itemsStacksarr[0, 0])] = StackList[ItemList.IndexOf(itemsStacksarr[0, 0])] + System.Convert.ToInt32(itemsStacksarr[0, 1]);
+                                        StackList[ItemList.IndexOf(name)] += item.m_stack;
                                     }
                                 }
                             }
@@ -162,18 +160,17 @@ namespace Sign_Items
                                 {
                                     foreach (ItemDrop.ItemData item in containers.GetInventory().GetAllItems())
                                     {
-                                        itemsStacksarr[0, 0] = Localization.instance.Localize(item.m_shared.m_name);
-                                        itemsStacksarr[0, 1] = item.m_stack.ToString();
+                                        string name = Localization.instance.Localize(item.m_shared.m_name);
                                         // The same 14-name rule, across every chest in range.
-                                        if (ItemList.Count == 14 && !ItemList.Contains(itemsStacksarr[0, 0])) { continue; }
-                                        if (!ItemList.Contains(itemsStacksarr[0, 0]))
+                                        if (ItemList.Count == 14 && !ItemList.Contains(name)) { continue; }
+                                        if (!ItemList.Contains(name))
                                         {
-                                            ItemList.Add(itemsStacksarr[0, 0]);
-                                            StackList.Add(System.Convert.ToInt32(itemsStacksarr[0, 1]));
+                                            ItemList.Add(name);
+                                            StackList.Add(item.m_stack);
                                         }
                                         else
                                         {
-                                            StackList[ItemList.IndexOf(itemsStacksarr[0, 0])] = StackList[ItemList.IndexOf(itemsStacksarr[0, 0])] + System.Convert.ToInt32(itemsStacksarr[0, 1]);
+                                            StackList[ItemList.IndexOf(name)] += item.m_stack;
                                         }
                                     }
                                 }
