@@ -122,8 +122,7 @@ namespace Sign_Items
                         __instance.transform.localScale = new Vector3(2.6f, 5f, 1f);
                         closestContainer = GetClosestChest(__instance.transform.position, areanear.ToArray());
 
-                        List<ItemDrop.ItemData> AllItems = new List<ItemDrop.ItemData>();
-                        AllItems = closestContainer.GetInventory().GetAllItems();
+                        List<ItemDrop.ItemData> AllItems = closestContainer.GetInventory().GetAllItems();
 
                         List<string> ItemList = new List<string>();
                         List<int> StackList = new List<int>();
