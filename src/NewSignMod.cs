@@ -17,7 +17,7 @@ namespace Sign_Items
         private static List<Sign> SignList = new List<Sign>();
         private static Material Oldtext;
         private static Font Oldfont;
-        private static Texture OldMesh;
+        private static Texture OldMeshTexture;
         private static ConfigEntry<bool> Mod_Enabled;
         private static ConfigEntry<float> DetectChestRange;
 		private static ConfigEntry<float> DetectPlayerRange;
@@ -85,7 +85,7 @@ namespace Sign_Items
 					__instance.m_characterLimit = 1000;
 					__instance.m_textWidget.text = "...";
 					MeshRenderer meshRenderer = __instance.GetComponentInChildren<MeshRenderer>();
-					meshRenderer.material.mainTexture = OldMesh;
+					meshRenderer.material.mainTexture = OldMeshTexture;
 					meshRenderer.material.color = Color.black;
 					// Same " all" rule as the light style: 999 selects listing every chest in
 					// range instead of only the closest one.
@@ -231,7 +231,7 @@ namespace Sign_Items
                     __instance.transform.localScale = new Vector3(1f, 1f, 1f);
                     __instance.m_characterLimit = 50;
                     MeshRenderer meshRenderer = __instance.GetComponentInChildren<MeshRenderer>();
-                    meshRenderer.material.mainTexture = OldMesh;
+                    meshRenderer.material.mainTexture = OldMeshTexture;
                     meshRenderer.material.color = Color.white;
                     __instance.m_textWidget.material = Oldtext;
                     __instance.m_textWidget.font = Oldfont;
@@ -265,7 +265,7 @@ namespace Sign_Items
                     Oldtext.CopyPropertiesFromMaterial(signComponent.m_textWidget.material);
                     Oldfont = signComponent.m_textWidget.font;
                     MeshRenderer meshrenderer = signComponent.GetComponentInChildren<MeshRenderer>(true);
-                    OldMesh = meshrenderer.material.mainTexture;
+                    OldMeshTexture = meshrenderer.material.mainTexture;
                 }
             }
         }
